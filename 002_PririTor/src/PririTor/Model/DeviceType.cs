@@ -1,0 +1,7 @@
+namespace PririTor.Model
+{
+    public enum DeviceType
+    {
+        Android
+    }
+}
