@@ -198,7 +198,7 @@ namespace Dalnovo.Droid
         /// </summary>
         private void OpenArticleInBrowser()
         {
-            Article article = _articles.GetCachedArticle(articleFragmentAdapter.CategoryName, articleViewPager.CurrentItem, refreshArticle: true);
+            Article article = _articles.GetCachedArticle(articleFragmentAdapter.CategoryName, articleViewPager.CurrentItem, indexReversed: true);
             if (article != null)
             {
                 var uri = Android.Net.Uri.Parse(string.Format("{0}/?p={1}", Constants.SiteBaseUrl, article.Id));
@@ -230,7 +230,7 @@ namespace Dalnovo.Droid
         /// </summary>
         private void OpenArticleComments()
         {
-            Article article = _articles.GetCachedArticle(articleFragmentAdapter.CategoryName, articleViewPager.CurrentItem, refreshArticle: true);
+            Article article = _articles.GetCachedArticle(articleFragmentAdapter.CategoryName, articleViewPager.CurrentItem, indexReversed: true);
             if (article != null)
             {
                 var commentsIntent = new Intent(this, typeof(ArticleCommentsActivity));

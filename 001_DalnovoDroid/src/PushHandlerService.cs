@@ -393,6 +393,22 @@ namespace Dalnovo.Droid
                     return string.Empty;
                 }
             }
+
+            /// <summary>
+            /// The titles of older posts, sent as a JSON array; a missing or unreadable one gives
+            /// none.
+            /// </summary>
+            private static string[] GetPreviousPosts(string prevPostsJson)
+            {
+                try
+                {
+                    return JArray.Parse(prevPostsJson).Select(post => post.Value<string>()).ToArray();
+                }
+                catch
+                {
+                    return new string[0];
+                }
+            }
         }
     }
 }

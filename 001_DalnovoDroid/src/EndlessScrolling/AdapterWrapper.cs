@@ -13,6 +13,11 @@ namespace Dalnovo.Droid.EndlessScrolling
 	{
 		private readonly BaseAdapter<T> _wrappedAdapter;
 
+		public AdapterWrapper(BaseAdapter<T> wrappedAdapter)
+		{
+			_wrappedAdapter = wrappedAdapter;
+		}
+
 		public override Java.Lang.Object GetItem(int position)
 		{
 			return _wrappedAdapter.GetItem(position);

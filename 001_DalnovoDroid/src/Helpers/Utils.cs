@@ -5,7 +5,7 @@ namespace Dalnovo.Droid.Helpers
 {
     static class Utils
     {
-        public static ISpanned FromHtml(string text)
+        public static ISpanned FromHtml(this string text)
         {
             // From API 24 a mode flag is required; legacy mode keeps the older overload's spacing.
             if (Build.VERSION.SdkInt >= BuildVersionCodes.N)

@@ -9,7 +9,7 @@ namespace Dalnovo.Droid.Services
     /// <summary>
     /// One push category: Tag is its "cat_" preference key and IsSet tells whether alerts are on.
     /// </summary>
-    public class CategorySetting
+    public partial class CategorySetting
     {
         public string Tag { get; }
         public string Name { get; }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Dalnovo.Droid.Services
 {
-    public class CategorySetting
+    public partial class CategorySetting
     {
         public string CategoryName { get; set; }
         public string CategoryId { get; set; }
