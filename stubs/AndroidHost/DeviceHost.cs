@@ -222,6 +222,18 @@ namespace AndroidHost
             {
                 screen.AppendLine("== " + activity.GetType().Name + ": " + activity.ScreenTitle);
                 Print(activity.ContentView, screen);
+                foreach (var item in activity.Menu == null ? new List<Android.Views.MenuItem>() : ((Android.Views.Menu)activity.Menu).Items)
+                {
+                    var texts = new List<string>();
+                    if (item.ActionView != null)
+                    {
+                        Texts(item.ActionView, texts);
+                    }
+                    if (texts.Count > 0)
+                    {
+                        screen.AppendLine(Device.ResourceName("Id", item.ItemId) + ": " + string.Join(" | ", texts));
+                    }
+                }
             }
             foreach (var happened in Device.TakeEvents())
             {
