@@ -33,6 +33,7 @@ namespace AndroidHost
         private const int QuietMilliseconds = 700;
 
         private readonly string _dataDirectory;
+        private readonly IWebProxy _systemProxy = HttpClient.DefaultProxy;
 
         /// <summary>
         /// The proxy, where given, is the device's network for the app's requests.
@@ -87,6 +88,8 @@ namespace AndroidHost
         public void Dispose()
         {
             Device.Shutdown();
+            HttpClient.DefaultProxy = _systemProxy;
+            WebRequest.DefaultWebProxy = _systemProxy;
         }
 
         /// <summary>
