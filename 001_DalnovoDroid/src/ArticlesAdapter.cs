@@ -54,7 +54,7 @@ namespace Dalnovo.Droid
 
             if (!string.IsNullOrEmpty(article.ImageUri))
             {
-                var task = _imageLoader.DisplayImageAsync(article.ImageUri, view.FindViewById<ImageView>(Resource.Id.imageViewArticle));
+                _imageLoader.DisplayImageAsync(article.ImageUri, view.FindViewById<ImageView>(Resource.Id.imageViewArticle));
             }
 
             return view;

@@ -52,16 +52,6 @@ namespace Dalnovo.Droid
             get { return index < WrappedAdapter.Count ? WrappedAdapter[index] : null; }
         }
 
-        public override Java.Lang.Object GetItem(int position)
-        {
-            return position < WrappedAdapter.Count ? WrappedAdapter.GetItem(position) : null;
-        }
-
-        public override long GetItemId(int position)
-        {
-            return position;
-        }
-
         public override int ViewTypeCount
         {
             get { return WrappedAdapter.ViewTypeCount + 1; }

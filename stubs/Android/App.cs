@@ -149,7 +149,7 @@ namespace Android.App
 
         public T FindViewById<T>(int id) where T : View
         {
-            return ContentView == null ? null : ContentView.FindViewById<T>(id);
+            return ContentView.FindViewById<T>(id);
         }
 
         public void Finish()
@@ -160,10 +160,7 @@ namespace Android.App
         internal void PerformCreate(Intent intent)
         {
             Intent = intent;
-            if (ContentView == null)
-            {
-                ContentView = new Android.Widget.FrameLayout(this) { Id = Android.Resource.Id.Content };
-            }
+            ContentView = new Android.Widget.FrameLayout(this) { Id = Android.Resource.Id.Content };
             OnCreate(null);
             PerformResume(true);
         }
@@ -284,7 +281,7 @@ namespace Android.App
         {
             _operations.Add(() =>
             {
-                var container = _activity.ContentView.Id == containerViewId ? (ViewGroup)_activity.ContentView : _activity.FindViewById<ViewGroup>(containerViewId);
+                var container = _activity.FindViewById<ViewGroup>(containerViewId);
                 container.RemoveAllViews();
                 container.AddView(_activity.AttachFragment(fragment, container));
             });

@@ -14,7 +14,6 @@ namespace Android.Preferences
 {
     public class Preference : Java.Lang.Object
     {
-        private PreferenceManager _manager;
         private Java.Lang.Object _defaultValue;
 
         public Preference(Context context)
@@ -27,6 +26,7 @@ namespace Android.Preferences
         }
 
         public Context Context { get; private set; }
+        internal PreferenceManager Manager { get; private set; }
         public string Key { get; set; }
         public string Title { get; set; }
         public string Summary { get; set; }
@@ -38,7 +38,7 @@ namespace Android.Preferences
 
         protected ISharedPreferences SharedPreferences
         {
-            get { return _manager == null || Key == null ? null : _manager.SharedPreferences; }
+            get { return Manager == null || Key == null ? null : Manager.SharedPreferences; }
         }
 
         public void SetDefaultValue(Java.Lang.Object defaultValue)
@@ -57,7 +57,7 @@ namespace Android.Preferences
 
         internal virtual void Attach(PreferenceManager manager)
         {
-            _manager = manager;
+            Manager = manager;
             if (SharedPreferences != null && SharedPreferences.Contains(Key))
             {
                 OnSetInitialValue(true, null);
@@ -180,8 +180,6 @@ namespace Android.Preferences
 
     public class PreferenceGroup : Preference
     {
-        private PreferenceManager _manager;
-
         public PreferenceGroup(Context context) : base(context)
         {
         }
@@ -191,16 +189,15 @@ namespace Android.Preferences
         public bool AddPreference(Preference preference)
         {
             Preferences.Add(preference);
-            if (_manager != null)
+            if (Manager != null)
             {
-                preference.Attach(_manager);
+                preference.Attach(Manager);
             }
             return true;
         }
 
         internal override void Attach(PreferenceManager manager)
         {
-            _manager = manager;
             base.Attach(manager);
             foreach (var preference in Preferences)
             {

@@ -64,7 +64,7 @@ namespace Gcm.Client
             var receiver = Device.AppAssembly.GetTypes().First(t => t.BaseType != null && t.BaseType.IsGenericType
                 && t.BaseType.GetGenericTypeDefinition() == typeof(GcmBroadcastReceiverBase<>));
             _serviceType = receiver.BaseType.GetGenericArguments()[0];
-            string registrationId = "gcm-" + Device.PackageName + "-" + Math.Abs(Device.DataDirectory.GetHashCode());
+            string registrationId = "gcm-" + Device.PackageName;
             Device.WhenIdle.Enqueue(() => NewService().Registered(registrationId));
         }
 

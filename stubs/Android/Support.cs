@@ -171,7 +171,6 @@ namespace Android.Support.V4.View
     {
         private PagerAdapter _adapter;
         private readonly Dictionary<int, Android.Views.View> _pages = new Dictionary<int, Android.Views.View>();
-        private bool _layoutPending;
 
         public ViewPager(Context context) : base(context)
         {
@@ -204,18 +203,8 @@ namespace Android.Support.V4.View
             RequestLayout();
         }
 
-        private void RequestLayout()
+        protected override void OnLayout()
         {
-            if (!_layoutPending)
-            {
-                _layoutPending = true;
-                Device.Post(Layout);
-            }
-        }
-
-        private void Layout()
-        {
-            _layoutPending = false;
             for (int position = Math.Max(0, CurrentItem - 1); position <= Math.Min(_adapter.Count - 1, CurrentItem + 1); position++)
             {
                 if (!_pages.ContainsKey(position))

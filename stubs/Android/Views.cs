@@ -63,6 +63,7 @@ namespace Android.Views
     public class ViewGroup : View
     {
         private readonly List<View> _children = new List<View>();
+        private bool _layoutPending;
 
         public ViewGroup(Context context) : base(context)
         {
@@ -82,6 +83,26 @@ namespace Android.Views
         public void RemoveAllViews()
         {
             _children.Clear();
+        }
+
+        /// <summary>
+        /// As on a phone, the layout runs later on the main thread, once for the changes before it.
+        /// </summary>
+        public void RequestLayout()
+        {
+            if (!_layoutPending)
+            {
+                _layoutPending = true;
+                Device.Post(() =>
+                {
+                    _layoutPending = false;
+                    OnLayout();
+                });
+            }
+        }
+
+        protected virtual void OnLayout()
+        {
         }
 
         internal override View FindView(int id)

@@ -214,7 +214,6 @@ namespace Android.Widget
 
         private BaseAdapter _adapter;
         private readonly DataSetObserver _observer;
-        private bool _layoutPending;
 
         public ListView(Context context) : base(context)
         {
@@ -254,18 +253,8 @@ namespace Android.Widget
             RequestLayout();
         }
 
-        private void RequestLayout()
+        protected override void OnLayout()
         {
-            if (!_layoutPending)
-            {
-                _layoutPending = true;
-                Device.Post(Layout);
-            }
-        }
-
-        private void Layout()
-        {
-            _layoutPending = false;
             RemoveAllViews();
             if (_adapter == null)
             {
