@@ -13,6 +13,7 @@ namespace Dalnovo.Tests
             Assert.Contains("== ArticleViewActivity: Deal", screen);
             Assert.Contains("textViewArticleTitle: Mixer für 54,99 € bei Heimwerk", screen);
             Assert.Contains("webView: Heute gibt es Mixer für nur 54,99 €.", screen);
+            Assert.Contains("Mit dem Code #MIXER10 sparst du weitere 10%.", screen);
             Assert.Contains("action_comments_count: 4", screen);
             Assert.Contains("-- Toast: Wische nach links und rechts um zwischen den Deals wechseln.", screen);
 

@@ -31,6 +31,7 @@ namespace Dalnovo.Tests
             var screen = Host.Run("tap left_drawer 1");
             Assert.Contains("== HtmlViewActivity: FAQ", screen);
             Assert.Contains("webView: Häufige Fragen Wie finde ich Deals?", screen);
+            Assert.Contains("Wo gebe ich einen Gutscheincode wie #SPAR10 ein? Im Warenkorb des Shops.", screen);
             Host.Run("back");
             Assert.Contains("webView: Impressum Sparportal.example GmbHMusterstraße 1", Host.Run("tap left_drawer 5"));
             Host.Run("back");

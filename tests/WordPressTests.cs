@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Dalnovo.Droid.Services;
 using PririTor;
 using PririTor.Model;
 using Site;
@@ -50,6 +52,31 @@ namespace Dalnovo.Tests
             Assert.Single(search.Data);
             Assert.Contains("Kamera", search.Data[0].Title);
             Assert.Equal(1, (await _wordPress.GetArticlesCountAsync("kamera")).Data);
+        }
+
+        [Fact]
+        public async Task AllArticlesAreCountedAndCachedWithoutACategory()
+        {
+            var articles = new WordPressArticles(_wordPress);
+            Assert.Equal(48, await articles.GetArticlesCountAsync());
+            Assert.Equal(20, (await articles.GetArticlesRangeAsync(0)).Count);
+            Assert.Equal(20, articles.GetCachedArticlesCount(string.Empty));
+        }
+
+        [Fact]
+        public async Task DatesReadTheSameInACultureWithAnotherCalendar()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+            try
+            {
+                Assert.Equal(new DateTime(2026, 11, 18, 23, 11, 0), (await _wordPress.GetArticlesRangeAsync(0)).Data[0].Date);
+                Assert.Equal(new DateTime(2026, 11, 18, 8, 36, 0), (await _wordPress.GetRecentCommentsAsync()).Data[0].Date);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

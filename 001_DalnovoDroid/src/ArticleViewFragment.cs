@@ -88,8 +88,10 @@ namespace Dalnovo.Droid
 
                 var html = _article.Description;
 
-                // LoadData renders the article HTML directly, with JavaScript enabled.
-                _webView.LoadData(html, "text/html; charset=utf-8", "utf-8");
+                // The article HTML is rendered as it is, with JavaScript enabled; unlike LoadData,
+                // LoadDataWithBaseURL doesn't read "%" and "#" as URL escapes.
+                _webView.LoadDataWithBaseURL(null, html, "text/html", "utf-8", null);
+                _layoutErrorMessage.Visibility = ViewStates.Gone;
             }
             else 
             {

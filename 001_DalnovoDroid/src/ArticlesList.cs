@@ -78,6 +78,7 @@ namespace Dalnovo.Droid
             // View Handling
             //
             _listViewArticles = rootView.FindViewById<ListView>(Resource.Id.articleListView);
+            _listViewArticles.Adapter = _articlesAdapter;
 
             _listViewArticles.ItemClick += OnArticleItemClicked;
 
@@ -136,11 +137,13 @@ namespace Dalnovo.Droid
                 return;
             }
 
-			_articlesAdapter = new EndlessArticlesAdapter (Activity, filter, _categoryId, _imageLoader, _articles);
+			var articlesAdapter = new EndlessArticlesAdapter (Activity, filter, _categoryId, _imageLoader, _articles);
 
-			if (await _articlesAdapter.LoadFirstPage())
+			if (await articlesAdapter.LoadFirstPage())
 			{
+				_articlesAdapter = articlesAdapter;
 	            _listViewArticles.Adapter = _articlesAdapter;
+				layoutErrorMessage.Visibility = ViewStates.Gone;
 			} else
 			{
 				layoutErrorMessage.Visibility = ViewStates.Visible;

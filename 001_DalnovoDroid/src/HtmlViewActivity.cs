@@ -106,10 +106,11 @@ namespace Dalnovo.Droid
             if (result != null && result.Status == ResultCode.OK)
             {
                 string htmlContent = result.Data;
-                // LoadData is given the charset explicitly so that umlauts in the German pages are
-                // decoded as UTF-8.
-                _webView.LoadData(htmlContent, "text/html; charset=utf-8", "utf-8");
+                // The charset is given explicitly so that umlauts in the German pages are decoded as
+                // UTF-8; unlike LoadData, LoadDataWithBaseURL doesn't read "%" and "#" as URL escapes.
+                _webView.LoadDataWithBaseURL(null, htmlContent, "text/html", "utf-8", null);
                 _progressLayout.Visibility = ViewStates.Gone;
+                _layoutErrorMessage.Visibility = ViewStates.Gone;
             }
             else
             {

@@ -271,7 +271,8 @@ namespace Dalnovo.Droid
         {
             if (!string.IsNullOrEmpty(articleImage)) {
                 try {
-                    var bitmap = BitmapFactory.DecodeStream(new Java.Net.URL(articleImage).OpenStream());
+                    using var stream = new Java.Net.URL(articleImage).OpenStream();
+                    var bitmap = BitmapFactory.DecodeStream(stream);
                     builder.SetLargeIcon(bitmap);
                 } catch (Exception) {}
             }

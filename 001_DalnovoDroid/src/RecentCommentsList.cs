@@ -38,6 +38,7 @@ namespace Dalnovo.Droid
             View rootView = inflater.Inflate(Resource.Layout.RecentCommentsList, container, false);
 
             listViewRecentComments = rootView.FindViewById<ListView>(Resource.Id.articleListView);
+            listViewRecentComments.Adapter = commentsAdapter;
             listViewRecentComments.ItemClick += OnCommentItemClicked;
 
             refresher = rootView.FindViewById<SwipeRefreshLayout>(Resource.Id.Refresher);
@@ -91,6 +92,7 @@ namespace Dalnovo.Droid
                 recentComments = result.Data;
                 commentsAdapter = new CommentsAdapter(Activity, recentComments, true);
                 listViewRecentComments.Adapter = commentsAdapter;
+                layoutErrorMessage.Visibility = ViewStates.Gone;
             }
             else
             {

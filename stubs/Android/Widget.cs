@@ -234,7 +234,7 @@ namespace Android.Widget
                     _adapter.UnregisterDataSetObserver(_observer);
                 }
                 _adapter = value;
-                _adapter.RegisterDataSetObserver(_observer);
+                _adapter?.RegisterDataSetObserver(_observer);
                 FirstVisiblePosition = 0;
                 RequestLayout();
             }
@@ -305,7 +305,7 @@ namespace Android.Webkit
         public WebSettings Settings { get; } = new WebSettings();
         public string Data { get; private set; }
 
-        public void LoadData(string data, string mimeType, string encoding)
+        public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl)
         {
             Data = data;
         }

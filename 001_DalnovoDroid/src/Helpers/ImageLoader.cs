@@ -41,8 +41,8 @@ namespace Dalnovo.Droid.Helpers
             await BitmapFactory.DecodeByteArrayAsync (imageBytes, 0, imageBytes.Length, options);
 
             // Scales by the shorter side: an 1200x800 image into a 200 high view gives 800 / 200 =
-            // 4, a quarter-size decode.
-            options.InSampleSize = options.OutWidth > options.OutHeight ? options.OutHeight / imageView.Height : options.OutWidth / imageView.Width;
+            // 4, a quarter-size decode; a view not laid out yet has no size and gets the full image.
+            options.InSampleSize = imageView.Width == 0 || imageView.Height == 0 ? 1 : options.OutWidth > options.OutHeight ? options.OutHeight / imageView.Height : options.OutWidth / imageView.Width;
             options.InJustDecodeBounds = false;
             var loadedImage = await BitmapFactory.DecodeByteArrayAsync (imageBytes, 0, imageBytes.Length, options);
             Console.WriteLine ("Loaded!");

@@ -167,6 +167,7 @@ namespace Dalnovo.Droid.Services
 
 		void AddToCache (string categoryId, IList<Article> articles)
 		{
+			categoryId = categoryId ?? string.Empty;
 			if (!_articles.ContainsKey(categoryId))
 			{
 				_articles.Add (categoryId, new List<Article> ());
@@ -179,6 +180,7 @@ namespace Dalnovo.Droid.Services
 
 		void Clear(string categoryId)
 		{
+			categoryId = categoryId ?? string.Empty;
 			if (_articles.ContainsKey(categoryId))
 			{
 				_articles.Remove (categoryId);

@@ -75,16 +75,15 @@ namespace PririTor
             }
             else if (Mode == LoadMode.Search)
             {
-                // The search term is inserted into the path unencoded, so characters like "/" or
-                // "&" change the request.
-                uri = string.Format("{0}/?galnevo-app=alc/search/{1}/appver/{2}", _siteUrl, this.SearchTerm, _appVersion);                 
+                // The search term is escaped, so characters like "/" or "&" can't change the request.
+                uri = string.Format("{0}/?galnevo-app=alc/search/{1}/appver/{2}", _siteUrl, Uri.EscapeDataString(this.SearchTerm), _appVersion);                 
             }
             else
             {
                 uri = string.Format("{0}/?galnevo-app=alc/appver/{1}", _siteUrl, _appVersion);
             }
            
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
             var json = await httpClient.GetStringAsync(uri);
             return ParseArticleCount(json);
         }
@@ -102,14 +101,14 @@ namespace PririTor
             }
             else if (Mode == LoadMode.Search)
             {
-                uri = string.Format("{0}/?galnevo-app=al/search/{1}/offset/{2}/appver/{3}", _siteUrl, this.SearchTerm, startIndex, _appVersion);
+                uri = string.Format("{0}/?galnevo-app=al/search/{1}/offset/{2}/appver/{3}", _siteUrl, Uri.EscapeDataString(this.SearchTerm), startIndex, _appVersion);
             }
             else 
             {
                 uri = string.Format("{0}/?galnevo-app=al/offset/{1}/appver/{2}", _siteUrl, startIndex, _appVersion);
             }             
 
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
             var json = await httpClient.GetStringAsync(uri);
             var feed = ParseArticleFeed(json, false);
             return feed;           
@@ -123,7 +122,7 @@ namespace PririTor
         {
             var uri = string.Format("{0}/?galnevo-app=a/article-id/{1}/appver/{2}", _siteUrl, articleId, _appVersion);            
 
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
             var json = await httpClient.GetStringAsync(uri);
             // Only the single-article request asks for the full text, so list items keep an empty
             // Description.
@@ -153,7 +152,7 @@ namespace PririTor
                 Author = item["author"].Value<string>(),
                 CategoryName = item.IfNullEmptyString("category"),
                 Id = item["id"].Value<string>(),
-                Date = DateTime.ParseExact(item["date"].Value<string>(), "yyyy-MM-dd HH:mm:ss", CultureInfo.CurrentCulture.DateTimeFormat),               
+                Date = DateTime.ParseExact(item["date"].Value<string>(), "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture),               
                 NumComments = item["num_comments"].Value<int>(),
                 ImageUri = GetImageUri(item),
                 Description = parseCompleteText ? WebBrowserHelper.WrapHtml(item["text"].Value<string>()) : string.Empty

@@ -31,7 +31,7 @@ namespace PririTor
         internal async Task<IList<Category>> DownloadCategoriesAsync()
         {
             Uri requestUri = new Uri(string.Format(URI_FORMAT, _siteUrl, _appVersion));
-            var client = new HttpClient();
+            using var client = new HttpClient();
             string json = await client.GetStringAsync(requestUri);
             return ParseCategoriesFeed(json);
         }

@@ -32,7 +32,7 @@ namespace PririTor
             // absolute URI.
             Uri requestUri = new Uri(string.Format("{0}/?galnevo-app=rc/appver/{1}", _siteUrl, _appVersion));
 
-            var client = new HttpClient();
+            using var client = new HttpClient();
             string json = await client.GetStringAsync(requestUri);
 
             return ParseCommentFeed(json);
@@ -41,7 +41,7 @@ namespace PririTor
         internal async Task<IList<Comment>> DownloadArticleComments(string articleId)
         {
             Uri requestUri = new Uri(string.Format("{0}/?galnevo-app=ac/article-id/{1}/appver/{2}", _siteUrl, articleId, _appVersion));
-            var client = new HttpClient();
+            using var client = new HttpClient();
             string json = await client.GetStringAsync(requestUri);
 
             return ParseCommentFeed(json);            
@@ -69,7 +69,7 @@ namespace PririTor
                     UserId = item["author_id"].Value<int>(),
                     Text = item["text"].Value<string>().StripHtml(),
                     Id = item["id"].Value<int>(),
-                    Date = DateTime.ParseExact(item["date"].Value<string>(), "yyyy-MM-dd HH:mm:ss", CultureInfo.CurrentCulture.DateTimeFormat),
+                    Date = DateTime.ParseExact(item["date"].Value<string>(), "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture),
                     DeviceName = item["device_name"].Value<string>(),
                     PostId = item["post_id"].Value<string>(),
                     ArticleTitle = item["post_title"].Value<string>()

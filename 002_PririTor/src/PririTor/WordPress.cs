@@ -134,7 +134,7 @@ namespace PririTor
             try
             {
                 var requestUrl = string.Format("{0}/?galnevo-app=imp/appver/{1}", _baseUri, _appVersion);
-                var client = new HttpClient();
+                using var client = new HttpClient();
                 var content = await client.GetStringAsync(requestUrl);
                 // GetStringAsync gives an empty string for an empty body, which is reported as
                 // EmpyResult rather than OK.
@@ -159,7 +159,7 @@ namespace PririTor
             try
             {
                 var requestUrl = string.Format("{0}/?galnevo-app=faq/appver/{1}", _baseUri, _appVersion);
-                var client = new HttpClient();
+                using var client = new HttpClient();
                 var content = await client.GetStringAsync(requestUrl);
                 if (String.IsNullOrEmpty(content))
                 {
@@ -207,10 +207,10 @@ namespace PririTor
                     )
                 );
                 
-                var client = new HttpClient();
+                using var client = new HttpClient();
                 // The response body is never read; an XML-RPC fault returned with status 200 still
                 // reports success.
-                var response = await client.PostAsync(new Uri(string.Format("{0}/xmlrpc.php", _baseUri)), new StringContent(doc.ToString()));
+                using var response = await client.PostAsync(new Uri(string.Format("{0}/xmlrpc.php", _baseUri)), new StringContent(doc.ToString()));
                 response.EnsureSuccessStatusCode();
                 return Result<bool>.FromResult(true);
             }

@@ -23,9 +23,9 @@ namespace System
             replacements.Add("&#8221;", ("\""));
             replacements.Add("&#8216;", ("'"));
             replacements.Add("&#8217;", ("'"));
-            replacements.Add("&amp;", ("&"));
             replacements.Add("&lt;", ("<"));
             replacements.Add("&gt;", (">"));
+            replacements.Add("&amp;", ("&"));
             characterReplacements = replacements;
         }
 
@@ -36,9 +36,8 @@ namespace System
             string result = Regex.Replace(sz, "<(.|\\n)*?>", string.Empty);
             foreach (KeyValuePair<string, string> item in characterReplacements)
             {
-                // Each entity is replaced in one pass over the table, so "&amp;lt;" becomes "&lt;"
-                // and stays encoded only if "&lt;" was already handled earlier in the enumeration
-                // order.
+                // Each entity is replaced in one pass over the table; "&amp;" comes last, so
+                // "&amp;lt;" becomes the literal text "&lt;" and is not decoded twice.
                 result = result.Replace(item.Key, item.Value);
             }
             return result.Trim();
