@@ -34,7 +34,7 @@ namespace Dalnovo.Droid
         /// GcmServiceBase takes the sender id that registration and incoming messages are tied to.
         /// </summary>
         public PushHandlerService() :
-            base("YOUR_GCM_SENDER_ID")
+            base(Constants.SenderId)
         {
             Log.Info("DalnovoBroadcastReceiver-GCM", "PushHandlerService() constructor");
             // Resolved from the app container, so App.Container must be built before the system
@@ -106,13 +106,13 @@ namespace Dalnovo.Droid
         /// </summary>
         private bool IsInNightBreak()
         {
-            if (!_settings.GetSetting("PushIsNightBreakActive", true))
+            if (!_settings.GetSetting(Constants.Prefs.NightBreak.Active, true))
             {
                 return false;
             }
 
-            var fromTime = TimeSpan.Parse(_settings.GetSetting("PushNightBreakFromV13", "22:00"));
-            var toTime = TimeSpan.Parse(_settings.GetSetting("PushNightBreakToV13", "08:00"));
+            var fromTime = TimeSpan.Parse(_settings.GetSetting(Constants.Prefs.NightBreak.From, "22:00"));
+            var toTime = TimeSpan.Parse(_settings.GetSetting(Constants.Prefs.NightBreak.To, "08:00"));
             var now = DateTime.Now.TimeOfDay;
             // A window that crosses midnight, e.g. 22:00 to 08:00: 23:30 and 07:00 are inside,
             // 12:00 is not.
@@ -153,9 +153,9 @@ namespace Dalnovo.Droid
             var preferences = Android.App.Application.Context.GetSharedPreferences(Constants.Prefs.PreferencesFileName, FileCreationMode.Private);
             // The counter is raised and committed before anything is shown, so it starts at 1 at
             // least and counts every surfaced message.
-            var numberUnread = preferences.GetInt("NumberUnreadNotifications", 0) + 1;
+            var numberUnread = preferences.GetInt(Constants.State.NumberUnreadNotifications, 0) + 1;
             var mEditor = preferences.Edit();
-            mEditor.PutInt("NumberUnreadNotifications", numberUnread);
+            mEditor.PutInt(Constants.State.NumberUnreadNotifications, numberUnread);
             mEditor.Commit();
 
             var notificationManager = GetSystemService(NotificationService) as NotificationManager;

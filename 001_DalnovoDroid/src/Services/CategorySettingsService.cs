@@ -41,7 +41,7 @@ namespace Dalnovo.Droid.Services
         /// </summary>
         public IEnumerable<CategorySetting> GetAllCategorySettings()
         {
-            var categoryPreferences = _preferences.All.Where(pref => pref.Key.StartsWith("cat_")).OrderBy(pref => pref.Key);
+            var categoryPreferences = _preferences.All.Where(pref => pref.Key.StartsWith(Constants.CATEGORY_PREFIX)).OrderBy(pref => pref.Key);
 
             var categories = new List<CategorySetting>();
             foreach (var preference in categoryPreferences)
@@ -67,7 +67,7 @@ namespace Dalnovo.Droid.Services
                 var editor = _preferences.Edit();
                 foreach (var category in categoriesResult.Data)
                 {
-                    var key = string.Format("cat_{0}", category.Id);
+                    var key = Constants.CATEGORY_PREFIX + category.Id;
                     if (!_preferences.Contains(key)) {
                         editor.PutBoolean(key, true);
                     }

@@ -49,7 +49,7 @@ namespace Dalnovo.Droid.Services
 		void ResetUnreadNotificationsCount ()
 		{
 			var editSettings = _context.GetSharedPreferences (Constants.Prefs.PreferencesFileName, Android.Content.FileCreationMode.Private).Edit ();
-			editSettings.PutInt ("NumberUnreadNotifications", 0);
+			editSettings.PutInt (Constants.State.NumberUnreadNotifications, 0);
 			editSettings.Commit ();
 
 			var manager = Android.App.Application.Context.GetSystemService (Android.Content.Context.NotificationService) as Android.App.NotificationManager;
