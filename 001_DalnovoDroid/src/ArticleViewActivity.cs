@@ -57,16 +57,16 @@ namespace Dalnovo.Droid
 
             string articleId = Intent.GetStringExtra(IntentExtraKey.ArticleViewActivityArticleId.ToString());
             string articleTitle = Intent.GetStringExtra(IntentExtraKey.ArticleViewActivityArticleTitle.ToString());
-            string categoryID = Intent.GetStringExtra(IntentExtraKey.ArticleViewActivityCategoryId.ToString());
+            string categoryId = Intent.GetStringExtra(IntentExtraKey.ArticleViewActivityCategoryId.ToString());
 
 
             articleViewPager = FindViewById<ViewPager>(Resource.Id.articleViewPager);
-            articleFragmentAdapter = new ArticleViewFragmentAdapter (categoryID, SupportFragmentManager, _articles);
+            articleFragmentAdapter = new ArticleViewFragmentAdapter (categoryId, SupportFragmentManager, _articles);
 
             articleViewPager.Adapter = articleFragmentAdapter;
             // Jumps straight to the tapped article without animation; the position comes from the
             // articles service for this category and id, so the adapter must already be attached.
-            articleViewPager.SetCurrentItem (_articles.GetArticlePosition(categoryID, articleId, true), false);
+            articleViewPager.SetCurrentItem (_articles.GetArticlePosition(categoryId, articleId, true), false);
 
            
         }
@@ -147,7 +147,7 @@ namespace Dalnovo.Droid
             if (textViewCommentCount == null)
                 return;
 
-            Article article = _articles.GetCachedArticle(articleFragmentAdapter.CategoryName, articlePosition, true);
+            Article article = _articles.GetCachedArticle(articleFragmentAdapter.CategoryId, articlePosition, true);
             if (article != null)
             {
                 textViewCommentCount.Text = article.NumComments.ToString();
@@ -198,7 +198,7 @@ namespace Dalnovo.Droid
         /// </summary>
         private void OpenArticleInBrowser()
         {
-            Article article = _articles.GetCachedArticle(articleFragmentAdapter.CategoryName, articleViewPager.CurrentItem, indexReversed: true);
+            Article article = _articles.GetCachedArticle(articleFragmentAdapter.CategoryId, articleViewPager.CurrentItem, indexReversed: true);
             if (article != null)
             {
                 var uri = Android.Net.Uri.Parse(string.Format("{0}/?p={1}", Constants.SiteBaseUrl, article.Id));
@@ -213,7 +213,7 @@ namespace Dalnovo.Droid
         /// </summary>
         private void ShareArticle()
         {
-            Article article = _articles.GetCachedArticle(articleFragmentAdapter.CategoryName, articleViewPager.CurrentItem, true);
+            Article article = _articles.GetCachedArticle(articleFragmentAdapter.CategoryId, articleViewPager.CurrentItem, true);
             if (article != null)
             {
                 var share = new Intent(Intent.ActionSend);
@@ -230,7 +230,7 @@ namespace Dalnovo.Droid
         /// </summary>
         private void OpenArticleComments()
         {
-            Article article = _articles.GetCachedArticle(articleFragmentAdapter.CategoryName, articleViewPager.CurrentItem, indexReversed: true);
+            Article article = _articles.GetCachedArticle(articleFragmentAdapter.CategoryId, articleViewPager.CurrentItem, indexReversed: true);
             if (article != null)
             {
                 var commentsIntent = new Intent(this, typeof(ArticleCommentsActivity));

@@ -9,27 +9,27 @@ namespace Dalnovo.Droid
     {
         private readonly IWordPressArticles _articles;
 
-        public string CategoryName { get; private set; }
+        public string CategoryId { get; private set; }
 
         /// <summary>
-        /// Pages are read from the article cache filed under the category name.
+        /// Pages are read from the article cache filed under the category id.
         /// </summary>
-        public ArticleViewFragmentAdapter(String categoryName, FragmentManager fm, IWordPressArticles articles) : base(fm)
+        public ArticleViewFragmentAdapter(String categoryId, FragmentManager fm, IWordPressArticles articles) : base(fm)
         {
             this._articles = articles;
-            CategoryName = categoryName;
+            CategoryId = categoryId;
         }
 
 		public override int Count 
 		{
-			get { return this._articles.GetCachedArticlesCount (CategoryName); }
+			get { return this._articles.GetCachedArticlesCount (CategoryId); }
 	    }
 			
 		public override Android.Support.V4.App.Fragment GetItem (int position)
         {
             // Position is an index into the cache; the trailing true is passed straight to
             // GetCachedArticle.
-            var article = this._articles.GetCachedArticle(CategoryName, position, true);
+            var article = this._articles.GetCachedArticle(CategoryId, position, true);
             return ArticleViewFragment.CreateInstance(article.Id, article.Title);
 		}
 
