@@ -19,7 +19,7 @@ namespace Dalnovo.Droid
 		/// Categories load only on the first resume; going back to this activity keeps the list
 		/// already loaded.
 		/// </summary>
-		private bool inizialized = false;
+		private bool initialized = false;
         private CategoriesAdapter categoriesAdapter;
         private ListView listViewCategories;
         private ViewGroup progressLayout;
@@ -60,11 +60,11 @@ namespace Dalnovo.Droid
 
 			// The flag is set only after the await, so a resume during a load starts a second
 			// fetch.
-			if (!inizialized) {
+			if (!initialized) {
                 progressLayout.Visibility = ViewStates.Visible;
                 await LoadCategories();
                 progressLayout.Visibility = ViewStates.Gone;
-                inizialized = true;
+                initialized = true;
 			}
 		}
 

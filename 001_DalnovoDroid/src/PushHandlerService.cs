@@ -154,9 +154,9 @@ namespace Dalnovo.Droid
             // The counter is raised and committed before anything is shown, so it starts at 1 at
             // least and counts every surfaced message.
             var numberUnread = preferences.GetInt(Constants.State.NumberUnreadNotifications, 0) + 1;
-            var mEditor = preferences.Edit();
-            mEditor.PutInt(Constants.State.NumberUnreadNotifications, numberUnread);
-            mEditor.Commit();
+            var editor = preferences.Edit();
+            editor.PutInt(Constants.State.NumberUnreadNotifications, numberUnread);
+            editor.Commit();
 
             var notificationManager = GetSystemService(NotificationService) as NotificationManager;
             var resultIntent = new Intent(this, typeof(MainActivity));

@@ -24,12 +24,12 @@ namespace Dalnovo.Droid
         private CommentsAdapter commentsAdapter;
         private ViewGroup layoutErrorMessage;
         private TextView textViewErrorMessage;
-        private bool inizialized;
+        private bool initialized;
         private IWordPress _wordPress;
 
         public RecentCommentsList()
         {
-            inizialized = false;
+            initialized = false;
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Android.OS.Bundle savedInstanceState)
@@ -71,12 +71,12 @@ namespace Dalnovo.Droid
         public override async void OnResume()
         {
             base.OnResume();
-            if (!inizialized)
+            if (!initialized)
             {
                 progressLayout.Visibility = ViewStates.Visible;
                 await LoadRecentComments();
                 progressLayout.Visibility = ViewStates.Gone;
-                inizialized = true;
+                initialized = true;
             }
         }
 

@@ -8,12 +8,12 @@ namespace Dalnovo.Droid.EndlessScrolling
 	public class NotifyingDataSetObserver : DataSetObserver
 	{
 		private readonly System.Action _onChanged;
-		private readonly System.Action _onIvalidated;
+		private readonly System.Action _onInvalidated;
 
-		public NotifyingDataSetObserver(System.Action onChanged, System.Action onIvalidated)
+		public NotifyingDataSetObserver(System.Action onChanged, System.Action onInvalidated)
 		{
 			_onChanged = onChanged;
-			_onIvalidated = onIvalidated;
+			_onInvalidated = onInvalidated;
 		}
 
 		public override void OnChanged()
@@ -23,7 +23,7 @@ namespace Dalnovo.Droid.EndlessScrolling
 
 		public override void OnInvalidated()
 		{
-			_onIvalidated();
+			_onInvalidated();
 		}
 	}
 }

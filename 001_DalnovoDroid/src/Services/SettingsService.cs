@@ -5,7 +5,7 @@ namespace Dalnovo.Droid.Services
 {
 	public interface ISettingsService
 	{
-		T GetSetting<T> (string key, T defaulValue = default(T));
+		T GetSetting<T> (string key, T defaultValue = default(T));
 		void SetSetting<T> (string key, T value);
 	}
 
@@ -27,23 +27,23 @@ namespace Dalnovo.Droid.Services
 		/// The default is converted to the stored type before lookup; Convert.ChangeType then boxes
 		/// the result back to T.
 		/// </summary>
-		public T GetSetting<T> (string key, T defaulValue = default(T))
+		public T GetSetting<T> (string key, T defaultValue = default(T))
 		{
 			if (typeof(T) == typeof(Boolean))
 			{
-				return (T)Convert.ChangeType(_preferences.GetBoolean (key, Convert.ToBoolean (defaulValue)), typeof(T));
+				return (T)Convert.ChangeType(_preferences.GetBoolean (key, Convert.ToBoolean (defaultValue)), typeof(T));
 			}
 			else if (typeof(T) == typeof(Int64))
 			{
-				return (T)Convert.ChangeType(_preferences.GetLong (key, Convert.ToInt64 (defaulValue)), typeof(T));
+				return (T)Convert.ChangeType(_preferences.GetLong (key, Convert.ToInt64 (defaultValue)), typeof(T));
 			}
 			else if (typeof(T) == typeof(Int32))
 			{
-				return (T)Convert.ChangeType(_preferences.GetInt (key, Convert.ToInt32 (defaulValue)), typeof(T));
+				return (T)Convert.ChangeType(_preferences.GetInt (key, Convert.ToInt32 (defaultValue)), typeof(T));
 			}
 			else if (typeof(T) == typeof(String))
 			{
-				return (T)Convert.ChangeType(_preferences.GetString (key, Convert.ToString (defaulValue)), typeof(T));
+				return (T)Convert.ChangeType(_preferences.GetString (key, Convert.ToString (defaultValue)), typeof(T));
 			}
 			else
 			{

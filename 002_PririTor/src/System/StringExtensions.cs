@@ -29,11 +29,11 @@ namespace System
             characterReplacements = replacements;
         }
 
-        public static string StripHtml(this string sz)
+        public static string StripHtml(this string html)
         {
             // Tags are removed before entities are decoded, so "&lt;b&gt;" survives as the literal
             // text "<b>" rather than being stripped.
-            string result = Regex.Replace(sz, "<(.|\\n)*?>", string.Empty);
+            string result = Regex.Replace(html, "<(.|\\n)*?>", string.Empty);
             foreach (KeyValuePair<string, string> item in characterReplacements)
             {
                 // Each entity is replaced in one pass over the table; "&amp;" comes last, so
