@@ -124,7 +124,6 @@ namespace Dalnovo.Droid
 
             textViewCommentCount = (TextView)relativeLayout.FindViewById(Resource.Id.badgeCount);
 
-            string articleId = Intent.GetStringExtra(IntentExtraKey.ArticleViewActivityArticleId.ToString());
             // The menu can be created after the pager has settled on a page, so the badge is
             // filled from the current item rather than waiting for a page-selected event.
             int selectedArticlePosition = articleViewPager.CurrentItem;

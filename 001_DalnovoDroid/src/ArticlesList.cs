@@ -164,7 +164,7 @@ namespace Dalnovo.Droid
 				return;
 			}
 
-            Article article = _articlesAdapter [e.Position] as Article;
+            Article article = _articlesAdapter [e.Position];
             if (article != null) 
             {
                 Intent intent = new Intent(Activity, typeof(ArticleViewActivity));

@@ -173,12 +173,12 @@ namespace Dalnovo.Droid
             // reached.
             if (numberUnread == 0)
             {
-                title = string.Format("Dalnovo.de");
+                title = "Dalnovo.de";
                 text = payload.PostTitle;
             }
             else if (numberUnread == 1)
             {
-                title = string.Format("Dalnovo.de | 1 neuer Deal");
+                title = "Dalnovo.de | 1 neuer Deal";
                 text = payload.PostTitle;
             }
             else

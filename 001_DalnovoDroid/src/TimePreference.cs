@@ -44,7 +44,7 @@ namespace Dalnovo.Droid
             base.OnBindDialogView(view);
 
             // From API 23 on, Hour and Minute take over from CurrentHour and CurrentMinute.
-            if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.M) {
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M) {
                 _picker.Hour = _lastHour;
                 _picker.Minute = _lastMinute;
             } else { 
@@ -58,7 +58,7 @@ namespace Dalnovo.Droid
             base.OnDialogClosed(positiveResult);
 
             if (positiveResult) {
-                if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.M) {
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.M) {
                     _lastHour = _picker.Hour;
                     _lastMinute = _picker.Minute;
                 } else {

@@ -110,8 +110,7 @@ namespace PririTor
 
             using var httpClient = new HttpClient();
             var json = await httpClient.GetStringAsync(uri);
-            var feed = ParseArticleFeed(json, false);
-            return feed;           
+            return ParseArticleFeed(json, false);
         }
 
         /// <summary>

@@ -14,18 +14,18 @@ namespace System
         static StringExtensions()
         {
             var replacements = new Dictionary<string, string>();
-            replacements.Add("&#8230;", ("..."));
-            replacements.Add("&#8211;", ("-"));
-            replacements.Add("&#8212;", ("-"));
-            replacements.Add("&#215;", ("x"));
-            replacements.Add("&#8243;", ("\""));
-            replacements.Add("&#8220;", ("\""));
-            replacements.Add("&#8221;", ("\""));
-            replacements.Add("&#8216;", ("'"));
-            replacements.Add("&#8217;", ("'"));
-            replacements.Add("&lt;", ("<"));
-            replacements.Add("&gt;", (">"));
-            replacements.Add("&amp;", ("&"));
+            replacements.Add("&#8230;", "...");
+            replacements.Add("&#8211;", "-");
+            replacements.Add("&#8212;", "-");
+            replacements.Add("&#215;", "x");
+            replacements.Add("&#8243;", "\"");
+            replacements.Add("&#8220;", "\"");
+            replacements.Add("&#8221;", "\"");
+            replacements.Add("&#8216;", "'");
+            replacements.Add("&#8217;", "'");
+            replacements.Add("&lt;", "<");
+            replacements.Add("&gt;", ">");
+            replacements.Add("&amp;", "&");
             characterReplacements = replacements;
         }
 
