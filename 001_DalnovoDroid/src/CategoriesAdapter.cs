@@ -50,9 +50,9 @@ namespace Dalnovo.Droid
             }
 
             var category = _categories[position];
-            var viewHolderName = view.FindViewById<TextView>(Resource.Id.textViewCategoryName);
+            var textViewCategoryName = view.FindViewById<TextView>(Resource.Id.textViewCategoryName);
             // Names can hold HTML entities, so they are rendered through FromHtml.
-            viewHolderName.SetText(category.Name.FromHtml(), TextView.BufferType.Spannable);
+            textViewCategoryName.SetText(category.Name.FromHtml(), TextView.BufferType.Spannable);
 
             return view;
         }

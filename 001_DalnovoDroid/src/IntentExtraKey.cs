@@ -6,7 +6,7 @@ namespace Dalnovo.Droid
     /// </summary>
     enum IntentExtraKey
     {
-        // Extra keys for HtmlWebViewActivity
+        // Extra keys for HtmlViewActivity
         HtmlViewActivityType,
 
         // ArticleViewActivity extra keys
